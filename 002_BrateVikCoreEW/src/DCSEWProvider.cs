@@ -11,7 +11,7 @@ using SQLite;
 
 namespace BrateVik.Core.EW
 {
-    public class DCSEWProvider : IDCSEWProvider, IDCSEHWProvider, IDCSHHWProvider
+    public class DCSEWProvider : IDCSEWProvider
     {
         #region Properties
 

@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using System.Linq;
-using BrateVik.Core.Data.Models;
 using BrateVik.Core.RPT.Models.Dtos;
 using SQLite;
 

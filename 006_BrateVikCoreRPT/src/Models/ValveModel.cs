@@ -1,6 +1,5 @@
 #region Using Statements
 
-using BrateVik.Core.Data.Models;
 using BrateVik.Core.RPT.Models.Dtos;
 using SQLite;
 using System.Linq;

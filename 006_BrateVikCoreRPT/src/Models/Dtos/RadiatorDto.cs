@@ -1,6 +1,5 @@
 #region Using Statements
 
-using BrateVik.Core.Data.Models;
 using Newtonsoft.Json;
 
 #endregion
