@@ -2,23 +2,12 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.OS.Storage;
 using Android.Runtime;
-using Android.Views;
-using Android.Widget;
 using Android.Content.Res;
 using Android.Content.PM;
-using Android.Hardware.Usb;
-using Android.Util;
 using Auth0.OidcClient;
 using BrateVik.Mobile.Core;
-using BrateVik.Mobile.Core.App;
 using BrateVik.Mobile.Core.Droid.WebActivity;
-using InstallerApp.Droid.Interface;
-using InstallerApp.Droid.Services;
-using InstallerApp.Droid.Services.Eeprom;
-using InstallerApp.Droid.Services.Thermometer;
-using Xamarin.Essentials;
 
 namespace InstallerApp.Droid.Activities
 

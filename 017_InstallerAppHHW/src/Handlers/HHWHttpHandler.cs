@@ -30,14 +30,14 @@ namespace InstallerApp.HHW.Handlers
         private LazyFactory<HttpClient> AuthorizedHttpClientCache
             = LazyFactory.From<HttpClient>(AuthorizedHttpClientFactory.GetHttpClient);
 
-        private readonly Lazy<IDCSHHWProvider> hhwProviderCache;
-        private IDCSHHWProvider hhwProvider => hhwProviderCache.Value;
+        private readonly Lazy<IDCSEWProvider> hhwProviderCache;
+        private IDCSEWProvider hhwProvider => hhwProviderCache.Value;
         
         public HHWHttpHandler()
         {
             // Built lazily because the provider takes this handler, which is still under
             // construction here.
-            hhwProviderCache = new Lazy<IDCSHHWProvider>(() => new DCSEWProvider(this));
+            hhwProviderCache = new Lazy<IDCSEWProvider>(() => new DCSEWProvider(this));
         }
         
         public override EmbeddedResourceProvider Providers

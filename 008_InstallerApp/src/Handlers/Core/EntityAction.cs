@@ -8,9 +8,6 @@ using BrateVik.Mobile.Core.Handlers;
 using BrateVik.Mobile.Core.Helpers;
 using BrateVik.Mobile.Core.Providers;
 using BrateVik.Mobile.DIP.Factories;
-using BrateVik.Mobile.DIP.Permissions;
-using BrateVik.Mobile.DIP.Providers;
-using BrateVik.Mobile.DIP.Services;
 using Newtonsoft.Json;
 
 namespace InstallerApp.Handlers.Core;

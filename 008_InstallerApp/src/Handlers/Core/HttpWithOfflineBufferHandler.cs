@@ -394,7 +394,7 @@ namespace InstallerApp.Handlers.Core
                     }
                     // This is stored as UTC text and sent as startDate on the next overview
                     // request. A null moment resets the next sync to a full overview.
-                    infoRow.LastActionMoment = latestRemoteActionMoments?.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.999Z", CultureInfo.InvariantCulture);
+                    infoRow.LastActionMoment = latestRemoteActionMoments?.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
                     infoRow.LastUICompatibilityVersion = GetUICompatibilityVersion();
                     await db.UpdateAsync(infoRow);
 
