@@ -145,7 +145,7 @@ namespace BrateVik.Core.EW
 		{
 			// The Contains is sent to SQLite as an IN list. An empty array gives an empty result.
 			var cableLengthArray = await db.Table<ProductCableLengthModel>()
-					.Where(cl => productIds.Contains(cl.ProductId))
+					.Where(cl => Enumerable.Contains(productIds, cl.ProductId))
 					.ToArrayAsync();
 
 			return cableLengthArray
@@ -163,7 +163,7 @@ namespace BrateVik.Core.EW
 			// Code numbers are matched exactly, and one code number can return several warranty
 			// rows.
 			var warrantyTypeArray = await db.Table<WarrantyTypeModel>()
-					.Where(wt => codeNumbers.Contains(wt.CodeNumber))
+					.Where(wt => Enumerable.Contains(codeNumbers, wt.CodeNumber))
 					.ToArrayAsync();
 
 			return warrantyTypeArray

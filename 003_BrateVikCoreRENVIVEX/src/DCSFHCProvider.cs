@@ -97,7 +97,7 @@ namespace BrateVik.Core.RENVIVEX
             var productIdArray = productArray.Select(p => p.Id).ToArray();
 
             // Get input based on product list
-            var inputTranslationArray = await db.Table<InputTranslationModel>().Where(i => productIdArray.Contains(i.ProductId)).ToArrayAsync();
+            var inputTranslationArray = await db.Table<InputTranslationModel>().Where(i => Enumerable.Contains(productIdArray, i.ProductId)).ToArrayAsync();
 
             var searchRequestList = new List<ProductSearchRequestModel>();
 
@@ -121,7 +121,7 @@ namespace BrateVik.Core.RENVIVEX
                         var attributeIdArray = inputTranslation.AttributeIds.Split(',').Select(id => int.Parse(id)).ToArray();
 
                         // get the full attribute row (name/value) for each id found
-                        var attributeArray = await db.Table<AttributeModel>().Where(a => attributeIdArray.Contains(a.Id)).ToArrayAsync();
+                        var attributeArray = await db.Table<AttributeModel>().Where(a => Enumerable.Contains(attributeIdArray, a.Id)).ToArrayAsync();
                         // Duplicate ids across several matching inputs yield duplicate attributes,
                         // since each query result is appended.
                         attributeList.AddRange(attributeArray);

@@ -177,7 +177,7 @@ namespace BrateVik.Core.FHH
 
             var flooringTypeDataArrayTask = db
                 .Table<FlooringTypeModel>()
-                .Where(f => flooringTypeKeys.Contains(f.Key))
+                .Where(f => Enumerable.Contains(flooringTypeKeys, f.Key))
                 .ToArrayAsync();
 
             await Task.WhenAll(

@@ -162,7 +162,7 @@ namespace BrateVik.Core.HBT
             var sizeIdArray = valveSizes.Select(vs => vs.SizeId).ToArray();
             // The Contains check turns into an IN list; with no join rows the result is an empty
             // array.
-            var sizes = await db.Table<SizeModel>().Where(s => sizeIdArray.Contains(s.Id)).ToArrayAsync();
+            var sizes = await db.Table<SizeModel>().Where(s => Enumerable.Contains(sizeIdArray, s.Id)).ToArrayAsync();
             return sizes;
         }
 

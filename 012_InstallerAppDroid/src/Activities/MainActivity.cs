@@ -51,8 +51,8 @@ namespace InstallerApp.Droid.Activities
             ProccesDeepLink(Intent?.DataString, false);
 
             // Only a sign-in callback on cold start is forwarded to the mediator, compared against
-            // the configured path-prefix string.
-            if (Intent?.Data?.Authority == GetString(Resource.String.auth0_data_path_prefix))
+            // the configured sign-in domain.
+            if (Intent?.Data?.Authority == GetString(Resource.String.auth0_domain))
             {
                 ActivityMediator.Instance.Send(Intent.DataString);
             }

@@ -169,9 +169,9 @@ namespace InstallerApp.Droid.Modules.Projects.Legacy.LegacyDbModels
         /// Builds a current-format project from this legacy row. Rooms must be loaded into Rooms
         /// first; when Rooms is null the tool gets an empty room array rather than failing.
         /// </summary>
-        internal Models.Project Migrate()
+        internal InstallerApp.Projects.Models.Project Migrate()
         {
-            var p = new Models.Project
+            var p = new InstallerApp.Projects.Models.Project
             {
                 Id = EntryGuid,
                 Name = Name,

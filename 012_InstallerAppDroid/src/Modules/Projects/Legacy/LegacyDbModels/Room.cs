@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BrateVik.Core.Extensions;
 using BrateVik.Mobile.Core;
 using InstallerApp.Projects.Models;
 using SQLite;
