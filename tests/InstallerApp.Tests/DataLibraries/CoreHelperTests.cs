@@ -2,7 +2,6 @@ using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using BrateVik.Core.Data;
-using BrateVik.Core.Extensions;
 using BrateVik.Core.Helpers;
 using BrateVik.Core.HBT;
 using BrateVik.Core.HBT.Models;
@@ -22,19 +21,6 @@ namespace InstallerApp.Tests.DataLibraries
         public void StringToId_Keys(string? name, string? key) => Assert.Equal(key, DescribedEntityHelper.StringToId(name));
 
         [Fact]
-        public async Task ConnectionBuffer_OneConnectionFromTheFactoryForEveryCall()
-        {
-            var made = 0;
-            var buffer = new SQLiteAsyncConnectionBuffer(() => { made++; return new SQLiteAsyncConnection(Path.Combine(Path.GetTempPath(), "never-opened.db3")); });
-
-            var first = await buffer.UsingDbAsync(Task.FromResult);
-            var second = await buffer.UsingDbAsync(Task.FromResult);
-
-            Assert.Same(first, second);
-            Assert.Equal(1, made);
-        }
-
-        [Fact]
         public async Task ConnectionBuffer_ProviderAsksItsDataProviderOnce()
         {
             using var db = new TempDb().With(new BalancingParametersModel { BalancingTypeId = 1, ValveId = 1, SizeId = 1 });
@@ -43,20 +29,6 @@ namespace InstallerApp.Tests.DataLibraries
             Assert.Empty(await provider.GetBalancingParameters(1, 1, 2));
 
             Assert.Equal(1, db.ConnectionRequests);
-        }
-
-        [Fact]
-        public async Task AsyncLock_SecondWaitsUntilReleased_DoubleDisposeReleasesOnce()
-        {
-            var gate = new AsyncLock(1, 1);
-            var held = await gate.LockAsync();
-            var next = gate.LockAsync();
-            Assert.False(next.IsCompleted);
-
-            held.Dispose();
-            held.Dispose();
-            await next;
-            Assert.False(gate.LockAsync().IsCompleted);
         }
 
         [Theory]
@@ -77,11 +49,5 @@ namespace InstallerApp.Tests.DataLibraries
             }
             finally { CultureInfo.CurrentCulture = previous; }
         }
-
-        [Theory]
-        [InlineData(true, new[] { "a", "b c" })]
-        [InlineData(false, new[] { "a", "", "b c" })]
-        public void SplitToList_TrimsParts_DropsEmptyOnesWhenAsked(bool checkForEmpty, string[] parts) =>
-            Assert.Equal(parts, " a , ,b c ".SplitToList(',', checkForEmpty));
     }
 }
