@@ -337,8 +337,8 @@ namespace InstallerApp.Handlers.Core
                         await SaveEntry(e, locallyUpdated: false);
                         var entryUpdatedDate = GetEntryDataUpdateDate(entryData);
                         // The moment only moves forward. If no remote moment is known (null), the
-                        // lifted comparison is false and the value stays null.
-                        if (latestRemoteActionMoments < entryUpdatedDate) latestRemoteActionMoments = entryUpdatedDate;
+                        // upload's date becomes the moment.
+                        if (latestRemoteActionMoments is null || latestRemoteActionMoments < entryUpdatedDate) latestRemoteActionMoments = entryUpdatedDate;
                     }
 
                     //download remote changes
