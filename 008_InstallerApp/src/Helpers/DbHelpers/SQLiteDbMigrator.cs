@@ -43,6 +43,8 @@ namespace InstallerApp.Helpers.DbHelpers
             Db = new SQLiteAsyncConnection(migratedDbBaseName);
             try
             {
+                // Off as on Android: enforced, the rebuilds' copies fail and their drops cascade into child rows.
+                await Db.ExecuteAsync("PRAGMA foreign_keys = OFF");
                 var current = await Db.ExecuteScalarAsync<int>("PRAGMA user_version");
                 foreach (var migration in migrations.Where(m => m.Key > current && m.Key <= version))
                 {

@@ -18,8 +18,8 @@ public class LegacyDbReader
 {
     public static async Task<List<Client>> GetClients()
     {
-        // use the migrated db as source
-        var ctx = new SQLiteAsyncConnection(LegacyDb.MigratedDbPath.AbsolutePath);
+        // use the migrated db as source; its added columns hold SQLite's text timestamps, not ticks
+        var ctx = new SQLiteAsyncConnection(LegacyDb.MigratedDbPath.AbsolutePath, storeDateTimeAsTicks: false);
 
         // Left null when a read throws: the exception reaches the caller once the connection is
         // closed.
