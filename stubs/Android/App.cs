@@ -11,10 +11,6 @@ namespace Android.App
 {
     public class Application : Context
     {
-        public Application()
-        {
-        }
-
         protected Application(nint javaReference, JniHandleOwnership transfer)
         {
         }

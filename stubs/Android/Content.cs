@@ -36,11 +36,8 @@ namespace Android.Content
 
         public Intent(string action, Net.Uri uri = null)
         {
-            Action = action;
             Data = uri;
         }
-
-        public string Action { get; }
 
         public Net.Uri Data { get; }
 
