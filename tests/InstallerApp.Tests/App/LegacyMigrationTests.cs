@@ -132,7 +132,11 @@ namespace InstallerApp.Tests.App
             Assert.Equal("Villa", (string)project["name"]);
             Assert.Equal(Epoch("2019-05-02 10:00:00"), (long)project["created"]);
             Json("{ street: 'Kyrkvägen 3', houseNumber: '', city: 'Malmö', zip: '21100', country: '' }", Without(project["buildingAddress"], "id"));
-            Json("{}", project["toolData"]); // MIGRATION_14 starts every old project as neither system
+            var tool = project["toolData"]; // MIGRATION_14 makes every old project a radiator project
+            Assert.Equal("rpt", (string)tool["toolType"]);
+            var room = Assert.Single(tool["data"]["rPTRooms"]);
+            Assert.Equal("Kitchen", (string)room["name"]);
+            Assert.Equal(new[] { "panel", "column", "towel" }, room["radiators"].Select(r => (string)r["radiatorKey"]));
 
             var dir = run.DeviceDir;
             Assert.Equal(40, LegacyDbBuilder.Migrated<int>(dir, "PRAGMA user_version"));

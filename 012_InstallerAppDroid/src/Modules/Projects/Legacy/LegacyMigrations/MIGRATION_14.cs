@@ -157,9 +157,8 @@ namespace InstallerApp.Droid.Modules.Projects.Legacy.LegacyMigrations
             {
                 migrator.LogInfo($@"Adding column 'is_radiator_system' to 'project' table");
                 await migrator.Db.ExecuteAsync(@"ALTER TABLE project ADD is_radiator_system INTEGER NOT NULL DEFAULT 0;");
-                // The DEFAULT already fills in existing rows. The explicit update keeps both flags
-                // at 0 for every project that already exists.
-                await migrator.Db.ExecuteAsync(@"UPDATE project SET is_radiator_system = 0;");
+                // Projects from before this version are radiator projects.
+                await migrator.Db.ExecuteAsync(@"UPDATE project SET is_radiator_system = 1;");
             }
 
             if (await LegacyDbUtilities.TableHasColumn(migrator.Db, "project", "is_floor_heating_system") == false)
