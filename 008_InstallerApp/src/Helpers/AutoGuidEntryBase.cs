@@ -22,8 +22,8 @@ namespace InstallerApp.Helpers
     public static class DateTimeExtensions
     {
         /// <summary>
-        /// Milliseconds since 1970-01-01 UTC.
+        /// Milliseconds since 1970-01-01 UTC; a date of unspecified kind is taken as UTC.
         /// </summary>
-        public static long ToUnixEpochTimestamp(this DateTime date) => new DateTimeOffset(date.ToUniversalTime()).ToUnixTimeMilliseconds();
+        public static long ToUnixEpochTimestamp(this DateTime date) => new DateTimeOffset(date.Kind == DateTimeKind.Local ? date.ToUniversalTime() : date, TimeSpan.Zero).ToUnixTimeMilliseconds();
     }
 }

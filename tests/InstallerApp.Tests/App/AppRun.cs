@@ -41,6 +41,7 @@ namespace InstallerApp.Tests.App
             Directory.CreateDirectory(DeviceDir);
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("ANDROID_DEVICE_DIR", DeviceDir);
+            SetTimeZone("Europe/Copenhagen"); // not UTC, so times read as local time show
             User = user;
             ServerUrl = $"http://127.0.0.1:{FreePort()}";
             if (startServer) StartServer();
@@ -87,7 +88,14 @@ namespace InstallerApp.Tests.App
             Console.SetOut(consoleOut);
             StopServer();
             Environment.SetEnvironmentVariable("INSTALLER_APP_USER", null);
+            SetTimeZone(null);
             try { Directory.Delete(DeviceDir, true); Directory.Delete(DataDir, true); } catch (IOException) { }
+        }
+
+        private static void SetTimeZone(string zone)
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
         }
 
         private static int FreePort()

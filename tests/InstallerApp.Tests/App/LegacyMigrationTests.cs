@@ -323,8 +323,8 @@ namespace InstallerApp.Tests.App
         private static JObject Without(JToken token, params string[] names) =>
             new JObject(((JObject)token).Properties().Where(p => !names.Contains(p.Name)));
 
-        /// <summary>SQLite's text timestamp read as the app reads it (local time), in Unix milliseconds.</summary>
+        /// <summary>SQLite's text timestamp (UTC) in Unix milliseconds.</summary>
         private static long Epoch(string added) =>
-            new DateTimeOffset(DateTime.Parse(added, CultureInfo.InvariantCulture)).ToUnixTimeMilliseconds();
+            new DateTimeOffset(DateTime.Parse(added, CultureInfo.InvariantCulture), TimeSpan.Zero).ToUnixTimeMilliseconds();
     }
 }

@@ -18,7 +18,7 @@ public class LegacyDbReader
 {
     public static async Task<List<Client>> GetClients()
     {
-        // use the migrated db as source; its added columns hold SQLite's text timestamps, not ticks
+        // use the migrated db as source; its added columns hold SQLite's text timestamps in UTC, not ticks
         var ctx = new SQLiteAsyncConnection(LegacyDb.MigratedDbPath.AbsolutePath, storeDateTimeAsTicks: false);
 
         // Left null when a read throws: the exception reaches the caller once the connection is
