@@ -31,8 +31,8 @@ namespace BrateVik.Core.TRT
 
         private async Task<TimerDto[]> DoGetTimers(SQLiteAsyncConnection db)
         {
-            // The inner join keeps only timers that have at least one mapping row, and a timer
-            // with several mappings appears once per mapping.
+            // The inner join keeps only timers that have at least one mapping row; a timer with
+            // several mappings is listed once.
             var productArrayTask = db.QueryAsync<ProductModel>("Select T.* From Timers AS T Join TimerMappings AS TM ON TM.TimerModelId = T.Id");
             var categoryArrayTask = db.Table<CategoryModel>().ToArrayAsync();
             // Both queries run concurrently, so Result below is already complete and does not
@@ -40,7 +40,7 @@ namespace BrateVik.Core.TRT
             await Task.WhenAll(productArrayTask, categoryArrayTask);
 
             // A product whose CategoryId matches no category gets null Category and CategoryKey.
-            var result = productArrayTask.Result.Select(p => p.ToTimerDto(categoryArrayTask.Result)).ToArray();
+            var result = productArrayTask.Result.DistinctBy(p => p.Id).Select(p => p.ToTimerDto(categoryArrayTask.Result)).ToArray();
 
             return result;
         }

@@ -27,8 +27,8 @@ namespace InstallerApp.Tests.DataLibraries
             using var db = Db();
             var result = await new DCSTRTProvider(db).GetTimers();
 
-            // The join yields a timer once per mapping row: "old-timer" has two.
-            Assert.Equal(new[] { "new-timer", "old-timer", "old-timer" }, result.Select(t => t.Key).OrderBy(k => k));
+            // "old-timer" has two mapping rows and is listed once.
+            Assert.Equal(new[] { "new-timer", "old-timer" }, result.Select(t => t.Key).OrderBy(k => k));
             var old = result.First(t => t.Key == "old-timer");
             Assert.Equal(("Mechanical", "mechanical", "A"), (old.Category, old.CategoryKey, old.WallPlate));
         }
