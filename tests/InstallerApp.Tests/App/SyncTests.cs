@@ -343,5 +343,21 @@ namespace InstallerApp.Tests.App
             Assert.DoesNotContain("L_", id);
             Assert.Equal("A", (string)other.Find("clients", id)["firstName"]);
         }
+
+        [Fact]
+        public void ServerDown_CreatedUpdatedAndDeletedHere_IsNotSentOnceItIsUp()
+        {
+            using var run = new AppRun();
+            run.StopServer();
+            AppRun.StatusOf(() => run.Call("post", Clients + "create", new { firstName = "A" }));
+            var id = Ids(run.Call("get", Clients + "all")).Single();
+            AppRun.StatusOf(() => run.Call("post", Clients + "update", new { id, firstName = "B" }));
+            AppRun.StatusOf(() => run.Call("post", Clients + "delete", new { ids = new[] { id } }));
+
+            run.StartServer();
+
+            Assert.Empty(Ids(run.Call("get", Clients + "all?required=true")));
+            Assert.DoesNotContain("clients/delete", run.Output.ToString());
+        }
     }
 }

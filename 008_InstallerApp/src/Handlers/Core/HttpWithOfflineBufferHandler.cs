@@ -583,7 +583,8 @@ namespace InstallerApp.Handlers.Core
         /// <summary>
         /// Mutates data in place. Local creates stamp the id and creation date, and local updates
         /// stamp the update date. A server Id is copied in only for remote data on an entry that
-        /// does not yet have one.
+        /// does not yet have one. A local update keeps the created flag of an entry that the server
+        /// has not seen yet.
         /// </summary>
         public virtual Task SetEntryData(T entry, JToken data, bool creatingLocally, bool updatingLocally)
         {
@@ -603,7 +604,7 @@ namespace InstallerApp.Handlers.Core
                 SetEntryDataUpdateDate(data, now);
             }
             entry.Data = data;
-            entry.Local_Created = creatingLocally;
+            entry.Local_Created = creatingLocally || (updatingLocally && entry.Local_Created);
             entry.Local_Updated = updatingLocally;
             return Task.CompletedTask;
         }
