@@ -1,6 +1,8 @@
+using System.IO;
 using System.Linq;
 using System.Net;
 using Newtonsoft.Json.Linq;
+using SQLite;
 using Xunit;
 using static InstallerApp.Tests.App.SyncAssert;
 
@@ -358,6 +360,20 @@ namespace InstallerApp.Tests.App
 
             Assert.Empty(Ids(run.Call("get", Clients + "all?required=true")));
             Assert.DoesNotContain("clients/delete", run.Output.ToString());
+        }
+
+        [Fact]
+        public void StoredTextThatDoesNotParse_IsKeptWhenTheEntryIsSavedAgain()
+        {
+            using var run = new AppRun();
+            var id = CreateClient(run, "A");
+            using var db = new SQLiteConnection(Path.Combine(run.DeviceDir, "files", "clients-service", "clients-service.db"));
+            db.Execute("UPDATE Clients SET DataJson = ?", "{ \"firstName\": \"A\", broken");
+            run.StopServer();
+
+            AppRun.StatusOf(() => run.Call("post", Clients + "delete", new { ids = new[] { id } }));
+
+            Assert.Equal("{ \"firstName\": \"A\", broken", db.ExecuteScalar<string>("SELECT DataJson FROM Clients"));
         }
     }
 }

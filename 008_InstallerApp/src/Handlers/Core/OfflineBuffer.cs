@@ -51,11 +51,11 @@ namespace InstallerApp.Handlers.Core
 
 
         /// <summary>
-        /// Reads serialize the parsed Data, so a stored string that failed to parse is read back as
-        /// null rather than as the original text.
+        /// Reads serialize the parsed Data; a stored string that failed to parse is read back as
+        /// the original text.
         /// </summary>
         public string DataJson {
-            get => Data?.ToString();
+            get => Data?.ToString() ?? _dataJson;
             set {
                 // Clearing Data forces the next read of Data to reparse the new JSON instead of
                 // returning a stale token.
