@@ -67,6 +67,13 @@ namespace InstallerApp.Tests.App
             return this;
         }
 
+        /// <summary>Runs one statement, for a layout between the ones above.</summary>
+        public LegacyDbBuilder Sql(string sql)
+        {
+            db.Execute(sql);
+            return this;
+        }
+
         /// <summary>A single value read from the migrated copy of the device at DeviceDir.</summary>
         public static T Migrated<T>(string deviceDir, string sql)
         {

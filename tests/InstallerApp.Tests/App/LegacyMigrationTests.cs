@@ -189,6 +189,20 @@ namespace InstallerApp.Tests.App
         }
 
         [Fact]
+        public void Version32_NotNullCountryWithoutUseClientsColumns_ReachesVersion40()
+        {
+            using var run = Start(38, db => db
+                .Sql("DROP TABLE project")
+                .Sql("CREATE TABLE project(id_structure INTEGER PRIMARY KEY NOT NULL, id_client INTEGER NOT NULL, street_name TEXT NOT NULL, street_number TEXT NOT NULL, city TEXT NOT NULL, post_code TEXT NOT NULL, country TEXT NOT NULL, name TEXT NOT NULL, is_radiator_system INTEGER NOT NULL DEFAULT 0, flow_temperature REAL, return_temperature REAL, differential_pressure REAL, total_flow REAL NOT NULL DEFAULT 0, total_emissions REAL NOT NULL DEFAULT 0, is_floor_heating_system INTEGER NOT NULL DEFAULT 0, floor_heating_flow_temperature REAL, floor_heating_return_temperature REAL, added TIMESTAMP DEFAULT CURRENT_TIMESTAMP)")
+                .Sql("PRAGMA user_version = 32")
+                .Row("client", "id_client, full_name, street_name, street_number, city, post_code, phone", 1, "Eva Ek", "Ringvägen", "7", "Uppsala", "75300", "018 55")
+                .Row("project", "id_structure, id_client, street_name, street_number, city, post_code, country, name, is_radiator_system", 10, 1, "Åsgatan", "2", "Gävle", "80200", "SE", "Villa", 1));
+
+            Assert.Equal("Villa", (string)Assert.Single(LegacyData(run))["projects"].Single()["name"]);
+            Assert.Equal(40, LegacyDbBuilder.Migrated<int>(run.DeviceDir, "PRAGMA user_version"));
+        }
+
+        [Fact]
         public void RadiatorMappings_TypeValveVariantSensorAndSpecialDimension()
         {
             var cases = new (string Type, int? Dimension, string Valve, string Variant, string Sensor, string Expected)[]

@@ -18,19 +18,19 @@ namespace InstallerApp.Droid.Modules.Projects.Legacy.LegacyMigrations
         public new const int Version = 33;
 
         /// <summary>
-        /// The country step runs before the structure step, so the structure step finds the column
-        /// already present and skips its own ADD of country.
+        /// The structure step runs before the country step, so every column that the country
+        /// step's rebuild copies is already present, and a country column it adds is nullable.
         /// </summary>
         public override async Task Upgrade(ISQLiteDbMigrator migrator)
         {
             migrator.LogInfo($"Executing {nameof(UpdateClientEntityStructure)}");
             await UpdateClientEntityStructure(migrator);
 
-            migrator.LogInfo($"Executing {nameof(UpdateProjectEntityCountryColumn)}");
-            await UpdateProjectEntityCountryColumn(migrator);
-
             migrator.LogInfo($"Executing {nameof(UpdateProjectEntityStructure)}");
             await UpdateProjectEntityStructure(migrator);
+
+            migrator.LogInfo($"Executing {nameof(UpdateProjectEntityCountryColumn)}");
+            await UpdateProjectEntityCountryColumn(migrator);
         }
 
         private async Task UpdateClientEntityStructure(ISQLiteDbMigrator migrator)
