@@ -263,7 +263,6 @@ namespace InstallerApp.Droid.Modules.Projects.Legacy.LegacyMigrations
                                 floor_heating_flow_meter             INTEGER,
                                 added                                TEXT    NOT NULL
                                                                              DEFAULT CURRENT_TIMESTAMP
-                            );
                             );";
 
             // Indexes the foreign key column that projects are looked up by.
