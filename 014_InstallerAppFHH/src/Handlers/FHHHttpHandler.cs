@@ -91,11 +91,11 @@ namespace InstallerApp.FHH.Handlers
         {
             string manifoldKey = request.QueryParams.GetOrDefault("manifoldKey", default(string));
             string pipeTypeKey = request.QueryParams.GetOrDefault("pipeTypeKey", default(string));
-            // Comma-separated keys, for example "a,b" becomes two keys. If the parameter is
-            // absent, Split is called on null and throws before any 400 is produced.
+            // Comma-separated keys, for example "a,b" becomes two keys. An absent parameter gives
+            // no matching key, so the answer is the 400 below.
             string flooringTypeKeys = request.QueryParams.GetOrDefault("flooringTypeKeys", default(string));
 
-            RoomsReportGenerationDto data = await fhhProvider.GetRoomsReportGenerationData(manifoldKey, pipeTypeKey, flooringTypeKeys.Split(','));
+            RoomsReportGenerationDto data = await fhhProvider.GetRoomsReportGenerationData(manifoldKey, pipeTypeKey, (flooringTypeKeys ?? string.Empty).Split(','));
 
             if (data.Manifold is null)
             {
