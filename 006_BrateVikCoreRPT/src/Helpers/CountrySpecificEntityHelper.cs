@@ -2,6 +2,7 @@
 
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using BrateVik.Core.RPT.Models;
 
 #endregion
@@ -38,8 +39,8 @@ namespace BrateVik.Core.RPT.Helpers
       var ret = new List<T>();
       countryIso = countryIso.Trim().ToUpper();
 
-      //Add sensors for Country
-      var sensorsForCountry = items.Where(x => x?.CountryIso?.ToUpper().Contains(countryIso) == true);
+      //Add sensors for Country: the code as a whole, not as part of GLOBAL or of a longer code
+      var sensorsForCountry = items.Where(x => x?.CountryIso != null && Regex.IsMatch(x.CountryIso.ToUpper(), $"(?<![A-Z]){Regex.Escape(countryIso)}(?![A-Z])"));
       ret.AddRange(sensorsForCountry);
 
       //if no sensors specific for the country, add all global sensors
