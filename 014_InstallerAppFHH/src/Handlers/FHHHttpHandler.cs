@@ -93,9 +93,9 @@ namespace InstallerApp.FHH.Handlers
             string pipeTypeKey = request.QueryParams.GetOrDefault("pipeTypeKey", default(string));
             // Comma-separated keys, for example "a,b" becomes two keys. An absent parameter gives
             // no matching key, so the answer is the 400 below.
-            string flooringTypeKeys = request.QueryParams.GetOrDefault("flooringTypeKeys", default(string));
+            string flooringTypeKeys = request.QueryParams.GetOrDefault("flooringTypeKeys", string.Empty);
 
-            RoomsReportGenerationDto data = await fhhProvider.GetRoomsReportGenerationData(manifoldKey, pipeTypeKey, (flooringTypeKeys ?? string.Empty).Split(','));
+            RoomsReportGenerationDto data = await fhhProvider.GetRoomsReportGenerationData(manifoldKey, pipeTypeKey, flooringTypeKeys.Split(','));
 
             if (data.Manifold is null)
             {
