@@ -111,7 +111,7 @@ namespace BrateVik.Core.HBT
             where EntityType : EntityBase, new()
         {
             var entity = await this.DoGetEntity<EntityType>(db, key);
-            return (entity as EntityBase)?.Id;
+            return entity?.Id;
         }
 
         private async Task<EntityType> DoGetEntity<EntityType>(SQLiteAsyncConnection db, string key)

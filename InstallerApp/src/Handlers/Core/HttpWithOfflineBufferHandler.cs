@@ -463,8 +463,7 @@ namespace InstallerApp.Handlers.Core
                 //fall back to the last known moment
                 try
                 {
-                    DateTime? momentTemp = JToken.FromObject(new { x = lastActionMoment }).Value<DateTime?>("x")?.ToUniversalTime();
-                    moment = momentTemp;
+                    moment = JToken.FromObject(new { x = lastActionMoment }).Value<DateTime?>("x")?.ToUniversalTime();
                 }
                 catch {
                     moment = DateTime.MinValue;

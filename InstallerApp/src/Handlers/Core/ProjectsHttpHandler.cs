@@ -41,7 +41,7 @@ namespace InstallerApp.Handlers.Core
             return 1;
         }
 
-        protected override HttpClient HttpClient => ((Lazy<HttpClient>)AuthorizedHttpClientCache).Value;
+        protected override HttpClient HttpClient => AuthorizedHttpClientCache.Value;
 
 
         /// <summary>

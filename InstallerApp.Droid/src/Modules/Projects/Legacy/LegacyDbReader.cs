@@ -30,14 +30,11 @@ public class LegacyDbReader
             var dbClients = await ctx.Table<Client>().ToListAsync();
             clients = dbClients.Where(x => x != null).ToList();
 
-            var dbProjects = await ctx.Table<Project>().ToListAsync();
-            var projects = dbProjects;
+            var projects = await ctx.Table<Project>().ToListAsync();
 
-            var dbRooms = await ctx.Table<Room>().ToListAsync();
-            var rooms = dbRooms;
+            var rooms = await ctx.Table<Room>().ToListAsync();
 
-            var dbRadiators = await ctx.Table<Radiator>().ToListAsync();
-            var radiators = dbRadiators;
+            var radiators = await ctx.Table<Radiator>().ToListAsync();
 
             // Joins are done in memory on id fields, so an empty child table just leaves empty
             // lists. Clients with no projects get an empty list, never null.
