@@ -61,13 +61,13 @@ public class LegacyDbMigrator : SQLiteDbMigrator
     public LegacyDbMigrator() :
         base(
             LegacyDb.Path.AbsolutePath,
-            version: 40,
+            version: Migrations.MIGRATION_40.Version,
             migratedDbBaseName: LegacyDb.MigratedDbPath.AbsolutePath)
     {
-        RegisterMigration<LegacyMigrations.MIGRATION_14>(14);
-        RegisterMigration<LegacyMigrations.MIGRATION_33>(33);
-        RegisterMigration<LegacyMigrations.MIGRATION_38>(38);
-        RegisterMigration<LegacyMigrations.MIGRATION_39>(39);
-        RegisterMigration<Migrations.MIGRATION_40>(40);
+        RegisterMigration<LegacyMigrations.MIGRATION_14>(LegacyMigrations.MIGRATION_14.Version);
+        RegisterMigration<LegacyMigrations.MIGRATION_33>(LegacyMigrations.MIGRATION_33.Version);
+        RegisterMigration<LegacyMigrations.MIGRATION_38>(LegacyMigrations.MIGRATION_38.Version);
+        RegisterMigration<LegacyMigrations.MIGRATION_39>(LegacyMigrations.MIGRATION_39.Version);
+        RegisterMigration<Migrations.MIGRATION_40>(Migrations.MIGRATION_40.Version);
     }
 }
