@@ -230,7 +230,7 @@ namespace InstallerApp.Droid.Modules.Projects.Legacy.LegacyMigrations
                 //https://www.a2hosting.com/blog/alter-table-command-in-sqlite/
                 string renameOldTable = @"ALTER TABLE project RENAME TO project_tmp;";
                 // The leading semicolon before CREATE is inside the SQL text that gets executed.
-                string createNewRoomTable = @";
+                string createNewProjectTable = @";
                             CREATE TABLE project(
                                 id_structure INTEGER PRIMARY KEY  NOT NULL, 
                                 id_client INTEGER NOT NULL, 
@@ -266,16 +266,16 @@ namespace InstallerApp.Droid.Modules.Projects.Legacy.LegacyMigrations
                                 IFNULL(is_floor_heating_system, 0), floor_heating_flow_temperature, floor_heating_return_temperature, 
                                 added 
                             FROM project_tmp;";
-                string dropTemporaryRoomTable = @"DROP TABLE project_tmp;";
+                string dropTemporaryProjectTable = @"DROP TABLE project_tmp;";
 
                 migrator.LogInfo($@"Executing renameOldTable");
                 await migrator.Db.ExecuteAsync(renameOldTable);
-                migrator.LogInfo($@"Executing createNewRoomTable");
-                await migrator.Db.ExecuteAsync(createNewRoomTable);
+                migrator.LogInfo($@"Executing createNewProjectTable");
+                await migrator.Db.ExecuteAsync(createNewProjectTable);
                 migrator.LogInfo($@"Executing copyOldDataToNewSchema");
                 await migrator.Db.ExecuteAsync(copyOldDataToNewSchema);
                 migrator.LogInfo($@"Executing dropTemporaryProjectTable");
-                await migrator.Db.ExecuteAsync(dropTemporaryRoomTable);
+                await migrator.Db.ExecuteAsync(dropTemporaryProjectTable);
             }
         }
 

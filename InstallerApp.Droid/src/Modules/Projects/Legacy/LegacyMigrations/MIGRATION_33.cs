@@ -156,7 +156,7 @@ namespace InstallerApp.Droid.Modules.Projects.Legacy.LegacyMigrations
                         FROM project_tmp; ";
 
             // Dropped only after the copy, so a failed insert leaves the data in project_tmp.
-            var dropTemporaryRoomTable = "DROP TABLE project_tmp;";
+            var dropTemporaryProjectTable = "DROP TABLE project_tmp;";
 
             migrator.LogInfo("Executing addCountryFieldSql");
             await migrator.Db.ExecuteAsync(renameOriginalTableSql);
@@ -168,7 +168,7 @@ namespace InstallerApp.Droid.Modules.Projects.Legacy.LegacyMigrations
             await migrator.Db.ExecuteAsync(copyOldDataToNewSchema);
 
             migrator.LogInfo("Executing addCountryFieldSql");
-            await migrator.Db.ExecuteAsync(dropTemporaryRoomTable);
+            await migrator.Db.ExecuteAsync(dropTemporaryProjectTable);
         }
 
         private async Task UpdateProjectEntityStructure(ISQLiteDbMigrator migrator)
