@@ -191,7 +191,7 @@ namespace BrateVik.Core.EW
                     // are ids with no AdditionalCriteria row, so they neither pass nor fail the
                     // row.
                     var additionalCriteriaIds = f.AdditionalCriteriaId.Split(';');
-                    var somethingMiss = new List<bool>();
+                    var criteriaFoundArray = new List<bool>();
                     foreach (var ca in additionalCriteriaIds)
                     {
                         if (int.TryParse(ca, out var criteriaId))
@@ -207,11 +207,11 @@ namespace BrateVik.Core.EW
                             if (productAttributes.TryGetValue(criteria.PIMRefId, out var productAttributeValue)
                                 && productAttributeValue.Trim().ToLower() == criteria.Value.ToLower())
                             {
-                                somethingMiss.Add(true);
+                                criteriaFoundArray.Add(true);
                             }
                             else
                             {
-                                somethingMiss.Add(false);
+                                criteriaFoundArray.Add(false);
                             }
                         }
                     }
@@ -219,7 +219,7 @@ namespace BrateVik.Core.EW
                     // At least one criterion must have been checked and none may have failed. A
                     // row whose ids were all skipped is rejected, not treated as having no
                     // criteria.
-                    if (somethingMiss.Any() && !somethingMiss.Where(m => m == false).ToList().Any())
+                    if (criteriaFoundArray.Any() && !criteriaFoundArray.Where(m => m == false).ToList().Any())
                     {
                         productFieldRow = f;
                         break;

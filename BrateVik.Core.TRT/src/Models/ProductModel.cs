@@ -78,19 +78,19 @@ namespace BrateVik.Core.TRT.Models
         /// </summary>
         private Connection[] GetConnections(ProductModel timer, ProductModel replacement)
         {
-            var ti1 = timer.Connections.Split(',');
-            var ti2 = replacement.Connections.Split(',');
+            var timerConnections = timer.Connections.Split(',');
+            var replacementConnections = replacement.Connections.Split(',');
             // The longer list sets the length, e.g. "L,N,1" against "L,N" gives three pairs, the
             // last with New null.
-            var count = ti1.Length > ti2.Length ? ti1.Length : ti2.Length;
+            var count = timerConnections.Length > replacementConnections.Length ? timerConnections.Length : replacementConnections.Length;
 
             var result = new Connection[count];
             for (int i = 0; i < result.Length; i++)
             {
                 result[i] = new Connection
                 {
-                    Current = ti1.ElementAtOrDefault(i),
-                    New = ti2.ElementAtOrDefault(i)
+                    Current = timerConnections.ElementAtOrDefault(i),
+                    New = replacementConnections.ElementAtOrDefault(i)
                 };
             }
 

@@ -50,11 +50,11 @@ namespace InstallerApp.HHW.Handlers
         public async Task<JToken> GetConfig(HttpRequestDataModel request)
         {
             // Null when countryIso is absent; it is passed on as null to GetConfiguration.
-            var q = request
+            var countryIso = request
                 .QueryParams
                 .GetOrDefault("countryIso", null);
             
-            return JToken.FromObject(await hhwProvider.GetConfiguration(q), App.CamelCaseJsonSerializer);
+            return JToken.FromObject(await hhwProvider.GetConfiguration(countryIso), App.CamelCaseJsonSerializer);
         }
 
         protected override HttpClient HttpClient

@@ -126,8 +126,8 @@ namespace InstallerApp.Handlers.Core
         {
             await Handle_ValidatedOwnerId();
             await Handle_Sync(request, jsRequestHandler);
-            var q = (await GetAllEntries(request?.QueryParams));
-            return JToken.FromObject(new { data = q.Select(e => e.Data).ToArray(), count = q.Length });
+            var entries = (await GetAllEntries(request?.QueryParams));
+            return JToken.FromObject(new { data = entries.Select(e => e.Data).ToArray(), count = entries.Length });
         }
 
         [Route("get", "get", "post")]
@@ -136,9 +136,9 @@ namespace InstallerApp.Handlers.Core
             await Handle_ValidatedOwnerId();
             var id = request.GetQueryParam("id");
             await Handle_Sync(request, jsRequestHandler);
-            var x = await GetEntry(id);
-            if (object.Equals(x, null)) throw new RouteHandlerException(HttpStatusCode.BadRequest);
-            return x.Data;
+            var entry = await GetEntry(id);
+            if (object.Equals(entry, null)) throw new RouteHandlerException(HttpStatusCode.BadRequest);
+            return entry.Data;
         }
 
         /// <summary>
